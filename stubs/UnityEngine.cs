@@ -56,8 +56,11 @@ public static class Engine
             foreach (var b in Each<MonoBehaviour>()) b.Sync();
         }
         frame++;
-        for (List<MonoBehaviour> fresh; (fresh = Each<MonoBehaviour>().Where(b => b.live && !b.started).ToList()).Count > 0;)
-            foreach (var b in fresh) if (b.live && !b.started) { b.started = true; b.Call("Start"); }
+        while (Each<MonoBehaviour>().Find(b => b.live && !b.started) is { } fresh)
+        {
+            fresh.started = true;
+            fresh.Call("Start");
+        }
         foreach (var b in Each<MonoBehaviour>()) if (b.live) b.Call("FixedUpdate");
         foreach (var r in Each<Rigidbody2D>()) r.Move();
         Contacts();
@@ -121,7 +124,7 @@ public class Object
         foreach (var (from, to) in map)
             for (var t = from.GetType(); from is Component && t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(Engine.Members))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField)))) f.SetValue(to, Map(f.GetValue(from), map));
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField))) f.SetValue(to, Map(f.GetValue(from), map));
         copy.transform.Attach(parent);
         if (worldPositionStays) copy.transform.position = go.transform.position;
         copy.Wake();

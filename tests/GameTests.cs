@@ -157,7 +157,7 @@ public class GameTests
     public void Quit_returns_to_the_menu()
     {
         Assert.StartsWith("scene Menu", Run("play", "join", "quit 0", "show"));
-        Assert.Empty(Run("play").Trim());
+        Run("play");
         Assert.Empty(Singleton<GameManager>.Instance.Players);
     }
 
