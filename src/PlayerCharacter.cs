@@ -58,7 +58,8 @@ public class PlayerCharacter : MonoBehaviour
         {
             face.sprite = damageFace;
             yield return damageFaceDuration;
-            face.sprite = normalFace;
+            if (alive)
+                face.sprite = normalFace;
         }
     }
 

@@ -52,7 +52,7 @@ public class PlayerFire : MonoBehaviour
     /// </summary>
     private void OnFire()
     {
-        if (inCooldown || !hasStaff)
+        if (inCooldown || !hasStaff || !enabled)
         {
             return;
         }
@@ -94,7 +94,7 @@ public class PlayerFire : MonoBehaviour
     /// </summary>
     private void OnSpecial()
     {
-        if (!hasStaff)
+        if (!hasStaff || !enabled)
             return;
 
         if (currentHitsCount >= hitCountToSpecial)
@@ -113,7 +113,7 @@ public class PlayerFire : MonoBehaviour
     /// </summary>
     private void OnStaffTriggerEnter(Staff staff)
     {
-        if (!hasStaff && staff.CanPick)
+        if (!hasStaff && staff != null && staff.CanPick)
         {
             staff?.Pick(hand);
             hasStaff = true;

@@ -62,6 +62,7 @@ public class PlayerHealth : MonoBehaviour
             alive = false;
             GetComponent<PlayerMovement>().enabled = false;
             GetComponent<PlayerHealth>().enabled = false;
+            GetComponent<PlayerFire>().enabled = false;
             BroadcastMessage("OnDeath", SendMessageOptions.DontRequireReceiver);
 
             // The id comes from the skin index, which is clamped, so two players may share id 0.

@@ -77,6 +77,7 @@ public class Projectile : MonoBehaviour
     {
         // Clearing the trail stops a streak from the old position when the object is reused.
         trail.Clear();
+        CancelInvoke();
         GameObjectPooler.Recycle(gameObject);
     }
 }

@@ -28,7 +28,7 @@ public class UIManager : MonoBehaviour
 
     private void OnGameOver()
     {
-        // Only alpha is animated, so the popup still does not block raycasts.
         popupGameOver.DOFade(1, 0.2f);
+        popupGameOver.blocksRaycasts = true;
     }
 }

@@ -97,6 +97,7 @@ internal class Routine
     internal MonoBehaviour owner;
     internal IEnumerator body;
     internal int due;
+    internal bool invoke;
 
     internal void Next()
     {
@@ -301,26 +302,31 @@ public class MonoBehaviour : Behaviour
 {
     internal bool awoken, live, started;
 
-    /// <summary>Awake when first active, then OnEnable or OnDisable as it goes live or not; deactivation stops its coroutines.</summary>
+    /// <summary>Awake when first active, then OnEnable or OnDisable as it goes live or not; deactivation stops its
+    /// coroutines, and destruction its Invoke calls too.</summary>
     internal void Sync()
     {
         if (Engine.building) return;
         bool active = gameObject.activeInHierarchy;
         if (active && !awoken) { awoken = true; Call("Awake"); }
-        if (!active) Engine.routines.RemoveAll(r => r.owner == this);
+        if (!active) Engine.routines.RemoveAll(r => r.owner == this && (!r.invoke || gameObject.destroyed));
         if (live != (active && enabled)) { live = !live; Call(live ? "OnEnable" : "OnDisable"); }
     }
 
     internal void Call(string method) => Engine.Method(GetType(), method)?.Invoke(this, null);
 
-    public void StartCoroutine(IEnumerator routine)
+    public void StartCoroutine(IEnumerator routine) => Run(routine, false);
+
+    public void Invoke(string method, float time) => Run(Later(method, time), true);
+
+    public void CancelInvoke() => Engine.routines.RemoveAll(r => r.owner == this && r.invoke);
+
+    void Run(IEnumerator body, bool invoke)
     {
-        var r = new Routine { owner = this, body = routine };
+        var r = new Routine { owner = this, body = body, invoke = invoke };
         Engine.routines.Add(r);
         r.Next();
     }
-
-    public void Invoke(string method, float time) => StartCoroutine(Later(method, time));
 
     IEnumerator Later(string method, float time)
     {

@@ -99,6 +99,14 @@ public class GameTests
     }
 
     [Fact]
+    public void A_shot_through_two_players_goes_back_to_the_pool_once()
+    {
+        Run("play", "join", "join", "join", "move 2 -1 0", "wait 2", "move 2 0 0", "move 0 1 0", "fire 0", "move 0 0 0", "wait 1.1");
+        Run("fire 0", "fire 2");
+        Assert.Equal(2, Shots().Length);
+    }
+
+    [Fact]
     public void Hit_damages_eases_the_bar_and_charges_the_thrower()
     {
         var screen = Run("play", "join", "join", "move 0 1 0", "fire 0", "move 0 0 0", "wait 0.1", "show");
@@ -150,7 +158,11 @@ public class GameTests
         Assert.Contains("camera frames P0\n", screen);
         screen = Run("move 1 -1 0", "wait 0.5", "show");
         Assert.Contains("player 1 at (2.00, 0.00)", screen);
+        Assert.Contains("face dead", Line(screen, "player 1"));
         Assert.Contains("game over alpha 1.00", screen);
+        Assert.True(Object.FindObjectsOfType<CanvasGroup>().Single(g => g.gameObject.name == "GameOver").blocksRaycasts);
+        Run("fire 1");
+        Assert.Empty(Shots());
     }
 
     [Fact]
