@@ -115,7 +115,7 @@ public class PlayerFire : MonoBehaviour
     {
         if (!hasStaff && staff != null && staff.CanPick)
         {
-            staff?.Pick(hand);
+            staff.Pick(hand);
             hasStaff = true;
             BroadcastMessage("OnPickUpStaff", staff, SendMessageOptions.DontRequireReceiver);
         }

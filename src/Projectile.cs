@@ -46,8 +46,7 @@ public class Projectile : MonoBehaviour
     public void Initialize(Vector2 direction, PlayerFire source)
     {
         // The direction is normalised, so stick magnitude does not change the speed.
-        Vector2 v = direction.normalized * speed;
-        rigidbody2D.velocity = v;
+        rigidbody2D.velocity = direction.normalized * speed;
 
         this.source = source;
 
