@@ -35,7 +35,7 @@ public class PlayerFire : MonoBehaviour
     /// <summary>
     /// Starts pointing up so a throw with no input yet still has a direction.
     /// </summary>
-    private Vector2 lastDirection = new Vector2(0, 1);
+    private Vector2 lastDirection = Vector2.up;
 
     private bool hasStaff = true;
 

@@ -361,6 +361,7 @@ public struct Vector2
 {
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
+    public static Vector2 up => new(0, 1);
     public float magnitude => MathF.Sqrt(x * x + y * y);
     public Vector2 normalized => magnitude > 1e-5f ? this * (1 / magnitude) : default;
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
