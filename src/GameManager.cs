@@ -28,7 +28,7 @@ public class GameManager : Singleton<GameManager>
     /// The round ends when exactly one player remains alive, so with one joined player it never
     /// fires from a death.
     /// </summary>
-    private void OnPlayerDeath(int obj)
+    private void OnPlayerDeath(int id)
     {
         currentPlayersAlive--;
         if(currentPlayersAlive == 1)

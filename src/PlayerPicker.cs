@@ -7,13 +7,13 @@ public class PlayerPicker : MonoBehaviour
 {
     private const string TAG_STAFF = "Staff";
 
-    private void OnTriggerEnter2D(Collider2D collision)
+    private void OnTriggerEnter2D(Collider2D other)
     {
         Debug.Log("Entered trigger");
-        if (collision.CompareTag(TAG_STAFF))
+        if (other.CompareTag(TAG_STAFF))
         {
             // The staff may be null if the tagged object has no Staff component.
-            Staff staff = collision.GetComponent<Staff>();
+            Staff staff = other.GetComponent<Staff>();
             BroadcastMessage("OnStaffTriggerEnter", staff, SendMessageOptions.DontRequireReceiver);
         }
     }
