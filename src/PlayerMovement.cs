@@ -42,7 +42,7 @@ public class PlayerMovement : MonoBehaviour
     private void OnMove(InputValue value)
     {
         Vector2 direction = value.Get<Vector2>();
-        // Mathf.Sign of zero is 1, so releasing the stick flips the sprite to face left.
+        // Mathf.Sign of zero is 1, so releasing the stick turns the sprite to face right.
         mirror.localScale = new Vector3(Mathf.Sign(direction.x) * -1, 1, 1);
 
         targetInput.Set(direction.x, direction.y, 0);
